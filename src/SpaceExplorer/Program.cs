@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Forms;
+
+namespace SpaceExplorer
+{
+	static class Program
+	{
+		/// <summary>
+		/// Главная точка входа для приложения.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			// Must run before any window is created, or it throws.
+			Application.SetCompatibleTextRenderingDefault(false);
+			Application.Run(new Form1());
+
+
+
+		}
+	}
+}
