@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Security;
 using System.Windows.Media;
+using DiskAnalyzer.Extensions;
 
 namespace DiskAnalyzer.Models
 {
