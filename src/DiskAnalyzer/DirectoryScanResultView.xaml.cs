@@ -359,12 +359,13 @@ public partial class DirectoryScanResultView : UserControl
     {
         switch (sender)
         {
-            case PiePiece piece:
+            // A rollup can't be moved as one, and a row of the holding area is already marked.
+            case PiePiece piece when piece.File is not RollupViewModel:
                 _dragStartPoint = Mouse.GetPosition(this);
                 _dragFile = piece.File;
                 break;
 
-            case Border { DataContext: FileViewModel model }:
+            case Border { DataContext: FileViewModel model } when model is not RollupViewModel && !model.IsDeleted:
                 _dragStartPoint = Mouse.GetPosition(this);
                 _dragFile = model;
                 break;
