@@ -32,10 +32,10 @@ public partial class MainWindow : Window
         drive.ScanResult = await Task.Run(scan);
         ModalSpinner.Hide();
         CommandManager.InvalidateRequerySuggested();
-        Show(drive);
+        ShowScanResult(drive);
     }
 
-    private void Show(Drive drive)
+    private void ShowScanResult(Drive drive)
     {
         Drives.Visibility = Visibility.Collapsed;
         Grid.Children.Add(new DirectoryScanResultView(drive, drive.ScanResult));
@@ -59,7 +59,7 @@ public partial class MainWindow : Window
 
     private void View_OnExecuted(object sender, ExecutedRoutedEventArgs e)
     {
-        Show((Drive)e.Parameter);
+        ShowScanResult((Drive)e.Parameter);
     }
 
     private void ForgetScanResults_OnExecuted(object sender, ExecutedRoutedEventArgs e)
