@@ -19,32 +19,6 @@ namespace Microsoft.DirectX
             Y = y;
             Z = z;
         }
-
-        static Vector3 Normalize(Vector3 v)
-        {
-            float l = (float)Math.Sqrt(Dot(v, v));
-            return new Vector3(v.X / l, v.Y / l, v.Z / l);
-        }
-
-        static Vector3 Cross(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        }
-
-        static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-        }
-
-        internal static Matrix LookAt(Vector3 eye, Vector3 at, Vector3 up)
-        {
-            Vector3 z = Normalize(new Vector3(at.X - eye.X, at.Y - eye.Y, at.Z - eye.Z));
-            Vector3 x = Normalize(Cross(up, z));
-            Vector3 y = Cross(z, x);
-            return new Matrix(new float[,] {
-                { x.X, y.X, z.X, 0 }, { x.Y, y.Y, z.Y, 0 }, { x.Z, y.Z, z.Z, 0 },
-                { -Dot(x, eye), -Dot(y, eye), -Dot(z, eye), 1 } });
-        }
     }
 
     /// <summary>A row-major 4x4 transform, as Direct3D lays it out.</summary>
@@ -65,9 +39,30 @@ namespace Microsoft.DirectX
                 { yScale / aspectRatio, 0, 0, 0 }, { 0, yScale, 0, 0 }, { 0, 0, q, 1 }, { 0, 0, -znearPlane * q, 0 } });
         }
 
-        public static Matrix LookAtLH(Vector3 cameraPosition, Vector3 cameraTarget, Vector3 cameraUpVector)
+        static Vector3 Normalize(Vector3 v)
         {
-            return Vector3.LookAt(cameraPosition, cameraTarget, cameraUpVector);
+            float l = (float)Math.Sqrt(Dot(v, v));
+            return new Vector3(v.X / l, v.Y / l, v.Z / l);
+        }
+
+        static Vector3 Cross(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
+        }
+
+        static float Dot(Vector3 a, Vector3 b)
+        {
+            return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+        }
+
+        public static Matrix LookAtLH(Vector3 eye, Vector3 at, Vector3 up)
+        {
+            Vector3 z = Normalize(new Vector3(at.X - eye.X, at.Y - eye.Y, at.Z - eye.Z));
+            Vector3 x = Normalize(Cross(up, z));
+            Vector3 y = Cross(z, x);
+            return new Matrix(new float[,] {
+                { x.X, y.X, z.X, 0 }, { x.Y, y.Y, z.Y, 0 }, { x.Z, y.Z, z.Z, 0 },
+                { -Dot(x, eye), -Dot(y, eye), -Dot(z, eye), 1 } });
         }
     }
 }
