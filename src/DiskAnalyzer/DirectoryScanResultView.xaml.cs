@@ -247,6 +247,9 @@ public partial class DirectoryScanResultView : UserControl
 
     private void OnMouseUp(object sender, EventArgs e)
     {
+        // A release ends the press, so a later press elsewhere doesn't drag this item.
+        _dragStartPoint = null;
+
         void GoUp()
         {
             if (CurrentDirectory.Parent == null)
@@ -405,6 +408,10 @@ public partial class DirectoryScanResultView : UserControl
             return;
         }
 
+        // Cleared before the restore: Chart.Add raises AnimationCompleted at once for an item too
+        // small to draw, and a pending request would then run this again.
+        _cancelDrag = false;
+
         if (_dragFile != null)
         {
             OnBeforeChartAnimate();
@@ -416,7 +423,6 @@ public partial class DirectoryScanResultView : UserControl
         }
 
         _dragFile = null;
-        _cancelDrag = false;
     }
 
     private static Point GetMousePositionWindowsForms()

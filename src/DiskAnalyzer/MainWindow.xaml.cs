@@ -70,7 +70,11 @@ public partial class MainWindow : Window
     private async void MainWindow_OnDrop(object sender, DragEventArgs e)
     {
         if (e.Data.GetData(DataFormats.FileDrop) is not string[] paths)
+        {
+            // An item of a scan result let go here was dropped nowhere: None has its drag put it back.
+            e.Effects = DragDropEffects.None;
             return;
+        }
 
         if (paths.Length == 1 && System.IO.Directory.Exists(paths[0]))
         {
@@ -84,14 +88,15 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// The item whose context menu ran the command.
+    /// The item whose context menu ran the command. A rollup groups several items and has no path
+    /// of its own, so it gives null.
     /// </summary>
     private static FileViewModel? GetFile(ExecutedRoutedEventArgs e) => ((ContextMenu)e.Parameter).PlacementTarget switch
     {
         PiePiece piece => piece.File,
         FrameworkElement { DataContext: FileViewModel model } => model,
         _ => null
-    };
+    } is { } file and not RollupViewModel ? file : null;
 
     private void Open_OnExecuted(object sender, ExecutedRoutedEventArgs e)
     {
