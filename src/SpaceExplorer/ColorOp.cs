@@ -62,11 +62,15 @@ namespace SpaceExplorer
                     N2 = (int)(A.R * p1 + B.R * AMul * p2);
                     N3 = (int)(A.G * p1 + B.G * AMul * p2);
                     N4 = (int)(A.B * p1 + B.B * AMul * p2);
-                    // Only the upper bound is clamped here.
+                    // p1 above 1 makes p2 negative, so every channel is clamped to 0..255.
                     if (N1 > 255) N1 = 255;
                     if (N2 > 255) N2 = 255;
                     if (N3 > 255) N3 = 255;
                     if (N4 > 255) N4 = 255;
+                    if (N1 < 0) N1 = 0;
+                    if (N2 < 0) N2 = 0;
+                    if (N3 < 0) N3 = 0;
+                    if (N4 < 0) N4 = 0;
                     return System.Drawing.Color.FromArgb((N1), (N2), (N3), (N4));
                 }
                 else

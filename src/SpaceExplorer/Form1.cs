@@ -126,8 +126,8 @@ namespace SpaceExplorer
 			PantGame.Space.Ships[PantGame.Space.S_Count-1].Trn_e.GIRyz(1f);
 			ariel(this,2.1f,1.1f); oberon(this,2.1f,0.3f); titania(this,2.1f,2.3f); 
 			neptune(this, 0.34f); 
-			triton(this,0.34f,-0.3f);
 			PantGame.Space.Ships[PantGame.Space.S_Count-1].Trn_e.GIRyz(1.3f);
+			triton(this,0.34f,-0.3f);
 			pluto(this, -0.94f); charon(this, -0.94f, 0.3f);
 			// val is an angle in half turns. 0.5000003 and 0.4999997 put the comet and asteroid
 			// either side of cos = 0, a few hundred km apart near x = 0, z = 322e9.
@@ -2221,8 +2221,6 @@ namespace SpaceExplorer
 			Superficie.ColV2 = Color.FromArgb(51,112,245);
 			Superficie.ColV3 = Color.FromArgb(51,112,245);
 
-			// GIRyz(1.3f) in Form1_Load is applied after triton, so it turns Triton, the last body
-			// created then, not Neptune.
 			PantGame.Space.GenerateInertPlanet(4503443661000 * Math.Cos((float) val*Math.PI),1,4503443661000 * Math.Sin((float) val*Math.PI),false,
 				1.0243E+25,GlobalDef,2,24700000-Atmos.AtmRange,24700000-Atmos.AtmRange,24300000-Atmos.AtmRange,Atmos,Superficie,Anelli);
 		}
@@ -2431,7 +2429,7 @@ namespace SpaceExplorer
 			Atmos.ViewRange = 10000;
 			Superficie.sea = false;
 			Superficie.Rel1 = 7000;
-			Superficie.Rel1 = 3000;
+			Superficie.Rel2 = 3000;
 			for (int i = 0; i < 10; i++)
 			{
 				PX = (float) (rndm.NextDouble() - rndm.NextDouble()); PY = (float) (rndm.NextDouble() - rndm.NextDouble());

@@ -2148,6 +2148,10 @@ namespace SpaceExplorer
                     j0 = (float)Math.Acos(d2);
                     j11 = (float)Math.Acos(d3);
 
+                    if (double.IsNaN(j9)) { j9 = 0; }
+                    if (double.IsNaN(j0)) { j0 = 0; }
+                    if (double.IsNaN(j11)) { j11 = 0; }
+
 
                     // Geysers push the atmosphere down in plumes, with the total cut capped at
                     // RelGeis. Adding RelGeis back leaves a range between AtmRange − RelGeis and

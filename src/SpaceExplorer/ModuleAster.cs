@@ -35,9 +35,10 @@ namespace SpaceExplorer {
 				// -1 at one pole to +1 at the other.
 				r = i - h;
 				// The number of points per square side grows toward the middle row. The poles
-				// would get 0, so they are forced to 1 and a pole row holds 4 points.
+				// would get 0, and an even row count leaves one row past the pole at -1, so both
+				// are forced to 1 and such a row holds 4 points.
 				d = (int)(h - Math.Abs(r));
-				if(d == 0)d = 1;
+				if(d <= 0)d = 1;
 				r /= h;
 				f = d * 4;
 				if(f == 0)f = 1;

@@ -89,7 +89,7 @@ namespace SpaceExplorer
                 if (N3 > 255) N3 = 255;
                 if (N4 > 255) N4 = 255;
 
-                Color = System.Drawing.Color.FromArgb((255), (N2), (N3), (N4)).ToArgb();
+                Color = System.Drawing.Color.FromArgb((N1), (N2), (N3), (N4)).ToArgb();
             }
         }
         //Soma a luminosidade e o valor RGB de duas cores -nao mantem a matriz de cor -nao mantem a cor relativa

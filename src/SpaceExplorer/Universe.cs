@@ -547,9 +547,9 @@ namespace SpaceExplorer
 				{
 					// When too close, the target is mirrored through the ship's own position (2P -
 					// Q). For P = 10 and Q = 4 it becomes 16.
-					Ships[0].oX = Ships[0].X * 2 - Ships[1].X;
-					Ships[0].oY = Ships[0].Y * 2 - Ships[1].Y;
-					Ships[0].oZ = Ships[0].Z * 2 - Ships[1].Z;
+					Ships[0].oX = Ships[0].X * 2 - Ships[8].X;
+					Ships[0].oY = Ships[0].Y * 2 - Ships[8].Y;
+					Ships[0].oZ = Ships[0].Z * 2 - Ships[8].Z;
 				}
 
 				for (int i = 1; i < this.S_Count; i++)
@@ -614,8 +614,8 @@ namespace SpaceExplorer
 
 					if (Aster != null)
 					{
-						// Shifts entries 1 to 4999; Aster[0] keeps its coordinates.
-						for (int i = 1; i < 5000; i++)
+						// Shifts every asteroid generated so far.
+						for (int i = 0; i < Aster.Length; i++)
 						{
 							Aster[i].X -= Ships[0].X;
 							Aster[i].Trn_e.CX -= Ships[0].X;

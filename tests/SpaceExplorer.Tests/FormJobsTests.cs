@@ -107,6 +107,29 @@ namespace SpaceExplorer.Tests
             Assert.Equal(-20000, Ship.Z - body.Z, 0);
         }
 
+        [Fact]
+        public void ARecentringTickMovesEveryAsteroidWithTheShips()
+        {
+            Game.Space.GenerateAsteroid(1000, 0, 0, true, false, 1, 3, 2, 10, 10, 10, new Atmosphere(), new SurfaceFeatures(), new Rings());
+            Game.Space.GenerateAsteroid(2000, 0, 0, true, false, 1, 3, 2, 10, 10, 10, new Atmosphere(), new SurfaceFeatures(), new Rings());
+            Ship.X = 500;
+            Game.Space.ActualizeVal = 0;
+            Game.Space.Calculate2();
+            Assert.Equal(new double[] { 500, 1500 }, new[] { Game.Space.Aster[0].X, Game.Space.Aster[1].X });
+        }
+
+        [Fact]
+        public void CloseToItsTargetShipZeroAimsAwayFromIt()
+        {
+            StarShip target = Game.Space.Ships[8];
+            Ship.X = Ship.Trn_e.CX = target.X + target.ExtRad * 2;
+            Ship.Y = Ship.Trn_e.CY = target.Y;
+            Ship.Z = Ship.Trn_e.CZ = target.Z;
+            Tick();
+            Assert.Equal(Ship.X * 2 - target.X, Ship.oX, 0);
+            Assert.Equal(Ship.Z * 2 - target.Z, Ship.oZ, 0);
+        }
+
         static Point3D At(double x)
         {
             return new Point3D(0) { X = x, Y = 1 };
