@@ -161,7 +161,8 @@ namespace DiskAnalyzer
                 var piePiece = new PiePiece(pieData);
                 _items.Add(piePiece);
                 // The previous directory and the pieces after it, up to its next sibling, were
-                // already shown by the zoom animation and are not faded in again.
+                // already shown by the zoom animation and are not faded in again; that sibling and
+                // the rest are.
                 if (pieData.File == _previousDirectory)
                 {
                     sameParent = true;
@@ -169,6 +170,7 @@ namespace DiskAnalyzer
                 else if (sameParent && piePiece.File.Parent == _previousDirectory!.Parent)
                 {
                     sameParent = false;
+                    Storyboard.Children.Add(GetFadeInOpacity(piePiece, _opacityDuration));
                 }
                 else if (!sameParent)
                 {
@@ -323,17 +325,19 @@ namespace DiskAnalyzer
                 var i = 0;
                 var j = 0;
                 // Merges the old pieces (the snapshot in _childrenData) with the new layout (Item1
-                // of toItems). Both lists are walked in order, and each pass advances i, j or
-                // both.
-                while (i < _childrenData.Count && j < toItems.Count)
+                // of toItems). Both lists are walked in order until both are used up, and each
+                // pass advances i, j or both. Once one list ends, only the helpers' end-of-list
+                // branches apply.
+                while (i < _childrenData.Count || j < toItems.Count)
                 {
+                    var both = i < _childrenData.Count && j < toItems.Count;
                     // Same entry in both lists, or a rollup of the same parent in both. Rollups
                     // are matched by parent rather than by identity. The new piece moves from its
                     // old geometry.
-                    if (_childrenData[i].File == toItems[j].Item1.File && toItems[j].Item1.File is not RollupViewModel ||
+                    if (both && (_childrenData[i].File == toItems[j].Item1.File && toItems[j].Item1.File is not RollupViewModel ||
                         _childrenData[i].File is RollupViewModel 
                         && toItems[j].Item1.File is RollupViewModel 
-                        && _childrenData[i].File.Parent == toItems[j].Item1.File.Parent)
+                        && _childrenData[i].File.Parent == toItems[j].Item1.File.Parent))
                     {
                         var piePiece = new PiePiece(toItems[j].Item1);
                         _items.Add(piePiece);
@@ -346,7 +350,7 @@ namespace DiskAnalyzer
                     // An entry that was inside a rollup is now drawn on its own, so it grows out
                     // of the rollup. Only j advances, which lets several entries come out of one
                     // rollup.
-                    if (_childrenData[i].File is RollupViewModel
+                    if (both && _childrenData[i].File is RollupViewModel
                         && toItems[j].Item1.File is not RollupViewModel 
                         && _childrenData[i].File.Parent == toItems[j].Item1.File.Parent)
                     {

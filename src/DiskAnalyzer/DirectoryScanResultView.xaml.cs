@@ -47,8 +47,8 @@ public partial class DirectoryScanResultView : UserControl
 
     public DirectoryScanResultView(Drive drive, ScanResult result)
     {
-        // These are static events, so they outlive this view. GoBack detaches MouseOver and
-        // MouseUp when the view closes. MouseOver is also detached while the chart animates.
+        // These are static events, so they outlive this view. GoBack detaches all three when the
+        // view closes. MouseOver is also detached while the chart animates.
         Commands.Commands.MouseOver += OnMouseOver;
         Commands.Commands.MouseUp += OnMouseUp;
         Commands.Commands.MouseDown += OnMouseDown;
@@ -160,6 +160,7 @@ public partial class DirectoryScanResultView : UserControl
     {
         Commands.Commands.MouseOver -= OnMouseOver;
         Commands.Commands.MouseUp -= OnMouseUp;
+        Commands.Commands.MouseDown -= OnMouseDown;
 
         // Stops at index 0, so the first binding stays in place.
         for (var i = CommandBindings.Count - 1; i > 0; i--)
@@ -503,17 +504,22 @@ public partial class DirectoryScanResultView : UserControl
             });
     }
 
-    private void OnDelete()
+    private async void OnDelete()
     {
         Purgatory.Collapse();
         ModalSpinner.Show("Deleting...");
 
-        // Deletes the marked files for good. The holding area is then refilled from the scan
-        // result with whatever is still marked.
-        _drive.Delete();
-        Purgatory.Reset();
-        Purgatory.AddRange(_scanResult.GetDeletedFiles());
-
-        ModalSpinner.Hide();
+        // Deletes the marked files for good off the UI thread, so the spinner runs. The holding
+        // area is then refilled from the scan result with whatever is still marked.
+        try
+        {
+            await Task.Run(_drive.Delete);
+            Purgatory.Reset();
+            Purgatory.AddRange(_scanResult.GetDeletedFiles());
+        }
+        finally
+        {
+            ModalSpinner.Hide();
+        }
     }
 }

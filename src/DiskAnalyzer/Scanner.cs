@@ -92,9 +92,10 @@ public static class Scanner
         {
             string path = filePaths[i];
             string name = System.IO.Path.GetFileName(path);
-            // The trailing backslash lets the directory scan append "*" straight onto the path.
+            // The trailing backslash lets the directory scan append "*" straight onto the path. A
+            // file's path can't end in one, so attributes are read from the path as dropped.
             string canonicalPath = path + @"\";
-            int attributes = GetFileAttributesW(canonicalPath);
+            int attributes = GetFileAttributesW(path);
             if (attributes == InvalidFileAttributes)
             {
                 int win32Error = Marshal.GetLastWin32Error();
@@ -116,7 +117,7 @@ public static class Scanner
                     long fileSize;
                     // ReadWrite sharing lets this open files that other processes have open for
                     // writing.
-                    IntPtr fileHandle = CreateFileW(canonicalPath, FileAccess.Read, FileShare.ReadWrite, IntPtr.Zero, FileMode.Open, Models.FileAttributes.None, IntPtr.Zero);
+                    IntPtr fileHandle = CreateFileW(path, FileAccess.Read, FileShare.ReadWrite, IntPtr.Zero, FileMode.Open, Models.FileAttributes.None, IntPtr.Zero);
                     if (fileHandle == InvalidHandleValue)
                     {
                         // A negative size stores the Win32 error code. It is never added to the

@@ -133,12 +133,13 @@ public partial class Purgatory : UserControl
 
         DoubleAnimation animation;
 
-        // Clearing the animation lets Height fall back to its base value. The list is collapsed
-        // only here, after the shrink has been shown.
+        // Clearing the animation lets Height fall back to its base value, and the scrollbar shows
+        // again when the items overflow. The list is collapsed only here, after the shrink has
+        // been shown.
         void OnCompleted(object? s, EventArgs args)
         {
             animation.Completed -= OnCompleted;
-            ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
+            ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             ScrollViewer.BeginAnimation(HeightProperty, null);
             if (collapse)
             {
