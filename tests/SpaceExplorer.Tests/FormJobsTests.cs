@@ -108,7 +108,7 @@ namespace SpaceExplorer.Tests
         }
 
         [Fact]
-        public void ARecentringTickMovesEveryAsteroidWithTheShips()
+        public void RecentringMovesEveryAsteroidWithTheShips()
         {
             Game.Space.GenerateAsteroid(1000, 0, 0, true, false, 1, 3, 2, 10, 10, 10, new Atmosphere(), new SurfaceFeatures(), new Rings());
             Game.Space.GenerateAsteroid(2000, 0, 0, true, false, 1, 3, 2, 10, 10, 10, new Atmosphere(), new SurfaceFeatures(), new Rings());
