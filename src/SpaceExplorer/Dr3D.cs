@@ -181,7 +181,7 @@ namespace SpaceExplorer
                 (float)(Trn.CX + Trn.DAX * 10000),
                 (float)(Trn.CY + Trn.DAY * 10000),
                 (float)(Trn.CZ + Trn.DAZ * 10000)),
-                new Vector3(-(float)(Trn.DBX), -(float)(Trn.DBY), -(float)(Trn.DBZ)));
+                new Vector3(-Trn.DBX, -Trn.DBY, -Trn.DBZ));
             // Lighting is off because every vertex carries its own colour.
             device.RenderState.Lighting = false;
             // Cull.Clockwise drops triangles that appear clockwise on screen, so geometry must be
@@ -326,13 +326,13 @@ namespace SpaceExplorer
             }
             else
             {
-                TrnVertices2[NTrns2 - 3].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices2[NTrns2 - 3].Position = new Vector3(0, 0, 0);
                 TrnVertices2[NTrns2 - 3].Color = 0;
 
-                TrnVertices2[NTrns2 - 2].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices2[NTrns2 - 2].Position = new Vector3(0, 0, 0);
                 TrnVertices2[NTrns2 - 2].Color = 0;
 
-                TrnVertices2[NTrns2 - 1].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices2[NTrns2 - 1].Position = new Vector3(0, 0, 0);
                 TrnVertices2[NTrns2 - 1].Color = 0;
             }
 
@@ -372,13 +372,13 @@ namespace SpaceExplorer
             }
             else
             {
-                TrnVertices4[NTrns4 - 3].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices4[NTrns4 - 3].Position = new Vector3(0, 0, 0);
                 TrnVertices4[NTrns4 - 3].Color = 0;
 
-                TrnVertices4[NTrns4 - 2].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices4[NTrns4 - 2].Position = new Vector3(0, 0, 0);
                 TrnVertices4[NTrns4 - 2].Color = 0;
 
-                TrnVertices4[NTrns4 - 1].Position = new Vector3((float)0, (float)0, (float)0);
+                TrnVertices4[NTrns4 - 1].Position = new Vector3(0, 0, 0);
                 TrnVertices4[NTrns4 - 1].Color = 0;
             }
 
@@ -861,7 +861,6 @@ namespace SpaceExplorer
             if (List != null)
                 for (int i = 0; i < List.Length; i = i + 1)
                 {
-                    Trg[i].pz = Trg[i].pz;
                     int l = i * 3;
                     int j = (int)(List[i] * 3);
                     TrnVertices1[l] = TrnVertices[j];

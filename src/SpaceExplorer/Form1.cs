@@ -57,8 +57,6 @@ namespace SpaceExplorer
 			// The first ship created becomes Ships[0], the one the player flies and the origin
 			// that everything else is shifted around.
 			TStarShip Artificial = new TStarShip();
-
-			Artificial = new TStarShip();
 			Artificial.Spec = true;
 			Artificial.AccX = 500000;
 			Artificial.AccY = 500000;
@@ -68,8 +66,8 @@ namespace SpaceExplorer
 			Artificial.MGx = 0.015f;
 			Artificial.MGy = 0.015f;
 			Artificial.MGz = 0.015f;
-			// GenerateModule arguments appear to be offset x, y, z, then size x, y, z, then a
-			// detail level and a last factor. The meaning is read from the call pattern only.
+			// GenerateModule takes the module's offset x, y, z, its radii x, y, z, its detail h
+			// and its shape exponent c.
 			Artificial.GenerateModule(0,0,0,50,25,5,12,1.5f);
 			Artificial.GenerateModule(55,0,15,30,5,9,12,1.5f);
 			PantGame.Space.Generate_TShip(Artificial);
@@ -311,9 +309,9 @@ namespace SpaceExplorer
 			float PVN = 0;
 			float Inter2 = 0;
 			int SDE = 0,MDE = 0;
-			Color KKB = Color.Black;
-			Color KP = Color.Black;
-			bool UfInf = false;
+			Color FogCol = Color.Black;
+			Color SkyCol = Color.Black;
+			bool Cloudy = false;
 
 			for (int i = 0; i < PantGame.Space.A_Count; i++)
 			{
@@ -426,11 +424,10 @@ namespace SpaceExplorer
 				for (int j = 0; j < PantGame.Space.A_Count; j++)
 				{
 					double DC = PantGame.Space.Aster[j].Modules.AtmDist(PantGame.LightP[i].X,PantGame.LightP[i].Y,PantGame.LightP[i].Z);
-					double RS = DC;
 					// A light is listed for a target when intensity/distance exceeds 0.001, or
 					// when the distance is exactly 0. Intensity 3e10 at 3e13 gives exactly 0.001,
 					// which is not strictly greater, so that light is left out.
-					if (((RS > 0) && (PantGame.LightP[i].Intensity/RS > 0.001)) || (RS == 0))
+					if (((DC > 0) && (PantGame.LightP[i].Intensity/DC > 0.001)) || (DC == 0))
 					{
 						PantGame.Space.Aster[j].Modules.DtLi.GenerateDT(i);
 					}
@@ -442,8 +439,7 @@ namespace SpaceExplorer
 					{
 						double DC = PantGame.Space.Ships[j].Modules[m].SurfDist1(PantGame.LightP[i].X,
 							PantGame.LightP[i].Y, PantGame.LightP[i].Z,0);
-						double RS = DC;
-						if (((RS > 0) && (PantGame.LightP[i].Intensity/RS > 0.001)) || (RS == 0))
+							if (((DC > 0) && (PantGame.LightP[i].Intensity/DC > 0.001)) || (DC == 0))
 						{
 							PantGame.Space.Ships[j].Modules[m].DtLi.GenerateDT(i);
 						}
@@ -502,7 +498,7 @@ namespace SpaceExplorer
 								Obser.Z = PantGame.Trn_p.CZ;
 								MDE = j;
 								SDE = i;
-								KKB = PantGame.AtmColor(Obser,PantGame.Space.Ships[i].Modules[j]);
+								FogCol = PantGame.AtmColor(Obser,PantGame.Space.Ships[i].Modules[j]);
 								VN  = PantGame.Space.Ships[i].Modules[j].Atmos.ViewRange;
 								PVN = PantGame.Space.Ships[i].Modules[j].Atmos.AtmRange;
 								// Inter2 = 1 - surface distance / atmosphere distance. As the
@@ -512,11 +508,11 @@ namespace SpaceExplorer
 								PantGame.Space.Ships[i].Modules[j].UnderCloud = false;
 								if (PantGame.Space.Ships[i].Modules[j].Atmos.Cloudy)
 								{
-									UfInf = PantGame.Space.Ships[i].Modules[j].Atmos.Cloudy;
+									Cloudy = PantGame.Space.Ships[i].Modules[j].Atmos.Cloudy;
 									// Element 4 of Cloud's result is used as the cloud height
 									// compared against the surface distance DN.
 									double Minc = PantGame.Space.Ships[i].Modules[j].Cloud(0,PantGame.Trn_p.CX,PantGame.Trn_p.CY,PantGame.Trn_p.CZ,0)[4];
-									float CAu = (float) PantGame.Space.Ships[i].Modules[j].Atmos.CloudAura;
+									float CAu = PantGame.Space.Ships[i].Modules[j].Atmos.CloudAura;
 									// Difup is the viewer's height over the cloud layer less the
 									// aura thickness. A negative value means the viewer is inside
 									// the aura or below it, and only then are the clouds blended
@@ -525,29 +521,29 @@ namespace SpaceExplorer
 									if (Difup < 0)
 									{
 										float CView = PantGame.Space.Ships[i].Modules[j].Atmos.CloudView;
-										float aaa = PantGame.Space.Ships[i].Modules[j].Atmos.AltCloud - PantGame.Space.Ships[i].Modules[j].Atmos.LowCloud;
+										float LayerThickness = PantGame.Space.Ships[i].Modules[j].Atmos.AltCloud - PantGame.Space.Ships[i].Modules[j].Atmos.LowCloud;
 										Point3D PAC = new Point3D(0);
 										PAC.X = PantGame.Trn_p.CX; PAC.Y = PantGame.Trn_p.CY; PAC.Z = PantGame.Trn_p.CZ;
 										PantGame.Space.Ships[i].Modules[j].HiperRadius(0,PAC,0);
 										PantGame.LightApp(PAC,PantGame.Space.Ships[i].Modules[j],0);
-										Color CC = new ColorOp().SumColF((int) KKB.ToArgb(),PAC.Color,Inter2);
+										Color CC = new ColorOp().SumColF(FogCol.ToArgb(),PAC.Color,Inter2);
 										float SGh;
 										// Below the aura the depth is clamped to one layer
-										// thickness aaa. It is then mapped to 1 at the aura's
+										// thickness LayerThickness. It is then mapped to 1 at the aura's
 										// lower edge and 0 one layer (or one aura) further down,
 										// and cut at 0.
 										if (Difup < (CAu)*-1)
 										{
-											if (Difup < (CAu)*-1-aaa)
+											if (Difup < (CAu)*-1-LayerThickness)
 											{
-												Difup = CAu*-1-aaa;
+												Difup = CAu*-1-LayerThickness;
 											}
 
-											if (aaa < CAu)
+											if (LayerThickness < CAu)
 											{
-												// Example: CAu 20000, aaa 10000, Difup -25000 gives
+												// Example: CAu 20000, LayerThickness 10000, Difup -25000 gives
 												// 1 + (-25000 + 20000)/10000 = 0.5.
-												Difup = ((float) 1+(Difup+CAu)/aaa);
+												Difup = (1+(Difup+CAu)/LayerThickness);
 											}
 											else
 											{
@@ -557,7 +553,7 @@ namespace SpaceExplorer
 												// stays fully clouded at Difup 1.
 												if (PantGame.Space.Ships[i].Modules[j].Atmos.UnderCloudSpace)
 												{
-													Difup = ((float) 1+(Difup+CAu)/CAu);
+													Difup = (1+(Difup+CAu)/CAu);
 												}
 												else {Difup = 1;}
 											}
@@ -565,7 +561,7 @@ namespace SpaceExplorer
 											if (Difup < 0) {	Difup = 0; }
 											SGh = (float) Math.Sqrt(PantGame.Space.Ships[i].Modules[j].Atmos.IntAt*Difup*CView + 
 												Inter2*(1-Difup)*CView);
-											KKB = new ColorOp().SumColF((int) KKB.ToArgb(),(int) CC.ToArgb(),1-SGh); 
+											FogCol = new ColorOp().SumColF(FogCol.ToArgb(),CC.ToArgb(),1-SGh); 
 											// Visibility shrinks linearly with cloud depth and
 											// reaches 0 at Difup 1, which is fully inside the
 											// cloud.
@@ -580,7 +576,7 @@ namespace SpaceExplorer
 											Difup = (float) Math.Sqrt((double) (-Difup/CAu));
 											SGh = PantGame.Space.Ships[i].Modules[j].Atmos.IntAt*Difup*CView + 
 												Inter2*(1-Difup)*CView;
-											KKB = new ColorOp().SumColF((int) KKB.ToArgb(),(int) CC.ToArgb(),1-SGh);  
+											FogCol = new ColorOp().SumColF(FogCol.ToArgb(),CC.ToArgb(),1-SGh);  
 											VN = PantGame.Space.Ships[i].Modules[j].Atmos.ViewRange * (float) Math.Pow((1-Difup),1);
 										}
 
@@ -599,16 +595,16 @@ namespace SpaceExplorer
 			if (Inter2 > 1) {Inter2 = 1;}
 			if (Inter2 < 0) {Inter2 = 0;}
 
-			float Itesity = 1;
+			float Intensity = 1;
 			if (VN > 0)
 			{
 				// When the view range is long compared with the atmosphere's depth, the haze is
 				// thinned. AtmRange 120000 with ViewRange 200000 gives 1.8, clamped to 1. AtmRange
 				// 50000 with ViewRange 300000 gives 0.5.
-				Itesity = PVN*3/VN;
-				if (Itesity > 1) {Itesity = 1;}
-				if (Itesity < 0) {Itesity = 0;}
-				Inter2 *= Itesity;
+				Intensity = PVN*3/VN;
+				if (Intensity > 1) {Intensity = 1;}
+				if (Intensity < 0) {Intensity = 0;}
+				Inter2 *= Intensity;
 			}
 
 			// Entering or leaving an atmosphere forces a full refresh, because fog settings change
@@ -629,9 +625,9 @@ namespace SpaceExplorer
 
 			// The background is the atmosphere colour dimmed by fog strength, so it is black in
 			// space and full colour deep in the air.
-			KP = Color.FromArgb(255,(int) (KKB.R*Inter2),(int) (KKB.G*Inter2),(int) (KKB.B*Inter2));
-			PantGame.CarregarUnits(UFC,SDE,MDE,KKB.ToArgb(),KP.ToArgb(),UfInf,VN,Inter2,(float) DN,(float) VM);
-			PantGame.D3DFunctions.BackCol = KP;
+			SkyCol = Color.FromArgb(255,(int) (FogCol.R*Inter2),(int) (FogCol.G*Inter2),(int) (FogCol.B*Inter2));
+			PantGame.CarregarUnits(UFC,SDE,MDE,FogCol.ToArgb(),SkyCol.ToArgb(),Cloudy,VN,Inter2,(float) DN,(float) VM);
+			PantGame.D3DFunctions.BackCol = SkyCol;
 			PantGame.Representar(this, PantGame.Space.Ships[0],DN,UFC);	
 		}
 
@@ -1332,7 +1328,7 @@ namespace SpaceExplorer
 			// radii. 71492000 - 700000 = 70792000, and the smaller middle axis flattens the
 			// planet.
 			PantGame.Space.GenerateInertPlanet(780573600000 * Math.Cos((float) val*Math.PI),1,780573600000 * Math.Sin((float) val*Math.PI),false,
-				1.8986E+27,GlobalDef,2,(float) 71492000-Atmos.AtmRange,(float) 66854000-Atmos.AtmRange,(float) 71492000-Atmos.AtmRange,Atmos,Superficie,Anelli);
+				1.8986E+27,GlobalDef,2,71492000-Atmos.AtmRange,66854000-Atmos.AtmRange,71492000-Atmos.AtmRange,Atmos,Superficie,Anelli);
 		}
 
 		/// <summary>

@@ -149,7 +149,7 @@ namespace SpaceExplorer
                         {
                             // There are 5 points per ring, spaced 2π/5 apart. i3 wraps 4 back to
                             // 0.
-                            double ang2 = ((double)i / 2.5) * Math.PI;
+                            double ang2 = (i / 2.5) * Math.PI;
 
 
                             rz = Math.Sin(ang2) * Math.Abs(Math.Sin(a2));
@@ -1032,7 +1032,7 @@ namespace SpaceExplorer
                                             }
                                             else
                                             {
-                                                PList[y][o].Horizon = (float)Math.Pow(((float)t1 - (float)i) / (t1 * 2), .65);
+                                                PList[y][o].Horizon = (float)Math.Pow((t1 - (float)i) / (t1 * 2), .65);
 
                                             }
 
@@ -1389,7 +1389,7 @@ namespace SpaceExplorer
 
 
                                     System.Drawing.Color fcc0;
-                                    fcc0 = new ColorOp().SumColF(Color.FromArgb((int)Surf.ColS.R, (int)Surf.ColS.G, (int)Surf.ColS.B).ToArgb(), Color.FromArgb((int)Surf.ColL.R, (int)Surf.ColL.G, (int)Surf.ColL.B).ToArgb(), 1 - b3);
+                                    fcc0 = new ColorOp().SumColF(Color.FromArgb(Surf.ColS.R, Surf.ColS.G, Surf.ColS.B).ToArgb(), Color.FromArgb(Surf.ColL.R, Surf.ColL.G, Surf.ColL.B).ToArgb(), 1 - b3);
 
                                     a3 = fcc0.R;
                                     a4 = fcc0.G;
@@ -1422,7 +1422,7 @@ namespace SpaceExplorer
                 else
                 {
                     Pt1.Color = Surf.ColL.ToArgb();
-                    Pt1.Spec = (float)5;
+                    Pt1.Spec = 5;
                 }
 
 
@@ -1435,7 +1435,7 @@ namespace SpaceExplorer
             Pt1.Y += a1[3] * a1[1];
             Pt1.Z += a1[3] * a1[2];
 
-            Pt1.AtmAlt = (float)AtmDist1(Pt1.X, Pt1.Y, Pt1.Z);
+            Pt1.AtmAlt = AtmDist1(Pt1.X, Pt1.Y, Pt1.Z);
             Pt1.SrfAlt = (float)SurfDist1(Pt1.X, Pt1.Y, Pt1.Z, 0);
 
             if (Atmos.Exist)
@@ -1739,7 +1739,7 @@ namespace SpaceExplorer
                                 }
                                 else
                                 {
-                                    if (creep > Surf.Rel1) { creep = (float)Surf.Rel1; }
+                                    if (creep > Surf.Rel1) { creep = Surf.Rel1; }
 
                                     // Above Rel1/8 the height is remapped with a fifth-power
                                     // curve. Most land stays low and only peaks reach Rel1. For
@@ -1747,8 +1747,8 @@ namespace SpaceExplorer
                                     // about 0.137·Rel1.
                                     if (creep > Surf.Rel1 / 8f & creep < Surf.Rel1)
                                     {
-                                        float frac = 1 - (Surf.Rel1 - creep) / ((float)Surf.Rel1 * .875f);
-                                        creep = (float)Surf.Rel1 / 8 + (float)Math.Pow(frac, 5) * ((float)Surf.Rel1 * .875f);
+                                        float frac = 1 - (Surf.Rel1 - creep) / (Surf.Rel1 * .875f);
+                                        creep = Surf.Rel1 / 8 + (float)Math.Pow(frac, 5) * (Surf.Rel1 * .875f);
 
                                     }
 
@@ -2176,9 +2176,9 @@ namespace SpaceExplorer
 
                 // This returns a1, the atmosphere thickness at this direction (length of unit
                 // vector × a1).
-                rt[0] *= (float)a1;
-                rt[1] *= (float)a1;
-                rt[2] *= (float)a1;
+                rt[0] *= a1;
+                rt[1] *= a1;
+                rt[2] *= a1;
 
                 dist = (float)Math.Sqrt(rt[0] * rt[0] + rt[1] * rt[1] + rt[2] * rt[2]);
 

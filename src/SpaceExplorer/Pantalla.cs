@@ -1016,7 +1016,7 @@ namespace SpaceExplorer
                                                     if (Aux5 < 0) { Aux5 = 0; }
                                                     Aux5 = (float)(1 - Aux5);
 
-                                                    PT1.Color = (int)Op.SumColF(PT1.Color, PT1.AtmColor, Aux5).ToArgb();
+                                                    PT1.Color = Op.SumColF(PT1.Color, PT1.AtmColor, Aux5).ToArgb();
                                                 }
 
                                                 if (PT1.Ring)

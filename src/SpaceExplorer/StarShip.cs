@@ -380,8 +380,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DBX) + mY * (float)Trn_e.DBY + mZ * (float)Trn_e.DBZ;
-            devY = mX * (float)(Trn_e.DCX) + mY * (float)Trn_e.DCY + mZ * (float)Trn_e.DCZ;
+            devX = mX * Trn_e.DBX + mY * Trn_e.DBY + mZ * Trn_e.DBZ;
+            devY = mX * Trn_e.DCX + mY * Trn_e.DCY + mZ * Trn_e.DCZ;
             Gx += (float)devX * Mg;
             Gy += (float)devY * Mg;
 
@@ -395,8 +395,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DAX) + mY * (float)Trn_e.DAY + mZ * (float)Trn_e.DAZ;
-            devY = mX * (float)(Trn_e.DCX) + mY * (float)Trn_e.DCY + mZ * (float)Trn_e.DCZ;
+            devX = mX * Trn_e.DAX + mY * Trn_e.DAY + mZ * Trn_e.DAZ;
+            devY = mX * Trn_e.DCX + mY * Trn_e.DCY + mZ * Trn_e.DCZ;
             Gx += (float)devX * Mg;
             Gz += (float)devY * Mg;
 
@@ -410,8 +410,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DAX) + mY * (float)Trn_e.DAY + mZ * (float)Trn_e.DAZ;
-            devY = mX * (float)(Trn_e.DBX) + mY * (float)Trn_e.DBY + mZ * (float)Trn_e.DBZ;
+            devX = mX * Trn_e.DAX + mY * Trn_e.DAY + mZ * Trn_e.DAZ;
+            devY = mX * Trn_e.DBX + mY * Trn_e.DBY + mZ * Trn_e.DBZ;
             Gy += (float)devX * Mg;
             Gz += (float)devY * Mg;
 
@@ -674,8 +674,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DBX) + mY * (float)Trn_e.DBY + mZ * (float)Trn_e.DBZ;
-            devY = mX * (float)(Trn_e.DCX) + mY * (float)Trn_e.DCY + mZ * (float)Trn_e.DCZ;
+            devX = mX * Trn_e.DBX + mY * Trn_e.DBY + mZ * Trn_e.DBZ;
+            devY = mX * Trn_e.DCX + mY * Trn_e.DCY + mZ * Trn_e.DCZ;
             Gx += (float)devX * Mg;
             Gy += (float)devY * Mg;
 
@@ -689,8 +689,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DAX) + mY * (float)Trn_e.DAY + mZ * (float)Trn_e.DAZ;
-            devY = mX * (float)(Trn_e.DCX) + mY * (float)Trn_e.DCY + mZ * (float)Trn_e.DCZ;
+            devX = mX * Trn_e.DAX + mY * Trn_e.DAY + mZ * Trn_e.DAZ;
+            devY = mX * Trn_e.DCX + mY * Trn_e.DCY + mZ * Trn_e.DCZ;
             Gx += (float)devX * Mg;
             Gz += (float)devY * Mg;
 
@@ -704,8 +704,8 @@ namespace SpaceExplorer
             mX /= devM;
             mY /= devM;
             mZ /= devM;
-            devX = mX * (float)(Trn_e.DAX) + mY * (float)Trn_e.DAY + mZ * (float)Trn_e.DAZ;
-            devY = mX * (float)(Trn_e.DBX) + mY * (float)Trn_e.DBY + mZ * (float)Trn_e.DBZ;
+            devX = mX * Trn_e.DAX + mY * Trn_e.DAY + mZ * Trn_e.DAZ;
+            devY = mX * Trn_e.DBX + mY * Trn_e.DBY + mZ * Trn_e.DBZ;
             Gy += (float)devX * Mg;
             Gz += (float)devY * Mg;
 
@@ -749,8 +749,8 @@ namespace SpaceExplorer
                 nveX = Trn_e.CalculateOb(oX, oY, oZ);
                 // The target forward speed comes from the fourth value returned by CalculateOb.
                 RealVx = nveX[3] / 1f;
-                marX = System.Math.Sqrt((double)MGy);
-                mbrX = System.Math.Sqrt((double)MGx);
+                marX = System.Math.Sqrt(MGy);
+                mbrX = System.Math.Sqrt(MGx);
                 // These are spin limits for flipping the input: with MGx = 0.0002, marY = 50. MGx
                 // and MGy must be positive, because both the square roots and the divisions depend
                 // on it.
@@ -795,9 +795,9 @@ namespace SpaceExplorer
             }
             // Any residue smaller than one damping step is set to zero, so the damping cannot
             // jitter back and forth around zero.
-            if (System.Math.Abs(Gx) < MGx / LastFrameRate) Gx = (float)0;
-            if (System.Math.Abs(Gy) < MGy / LastFrameRate) Gy = (float)0;
-            if (System.Math.Abs(Gz) < MGz / LastFrameRate) Gz = (float)0;
+            if (System.Math.Abs(Gx) < MGx / LastFrameRate) Gx = 0;
+            if (System.Math.Abs(Gy) < MGy / LastFrameRate) Gy = 0;
+            if (System.Math.Abs(Gz) < MGz / LastFrameRate) Gz = 0;
 
             Trn_e.GIRxy(Gx);
             Trn_e.GIRxz(Gy);
