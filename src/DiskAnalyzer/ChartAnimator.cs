@@ -113,8 +113,8 @@ namespace DiskAnalyzer
             }
             CenterDirectory = new PiePiece(centerDirectory);
             _items.Add(CenterDirectory);
-            var fromRotationAngle = CenterDirectory.RotationAngle / 360;
-            var fromWedgeAngle = CenterDirectory.WedgeAngle / 360;
+            var fromRotationAngle = CenterDirectory.RotationAngle / Constants.MaxDegrees;
+            var fromWedgeAngle = CenterDirectory.WedgeAngle / Constants.MaxDegrees;
             // Number of rings between the previous and the new directory. The old children are
             // squeezed into the previous directory's slot at that depth.
             var fromRow = _previousDirectory.ParentCount - _directory.ParentCount;
@@ -240,8 +240,8 @@ namespace DiskAnalyzer
             CenterDirectory ??= new PiePiece(new PieData(_directory, LastSibling?.RotationAngle ?? Middle, 0, LastSibling?.Radius ?? Middle, LastSibling?.InnerRadius ?? Middle));
             // Converts degrees back to a share of the full ring, the unit MakePieceData uses.
             // Example: a piece at 90° that is 36° wide gives 0.25 and 0.1.
-            var fromRotationAngle = CenterDirectory.RotationAngle / 360;
-            var fromWedgeAngle = CenterDirectory.WedgeAngle / 360;
+            var fromRotationAngle = CenterDirectory.RotationAngle / Constants.MaxDegrees;
+            var fromWedgeAngle = CenterDirectory.WedgeAngle / Constants.MaxDegrees;
             var fromRow = _directory.ParentCount - _previousDirectory!.ParentCount;
             // Each piece is built at its final layout (Item1) and animated from Item2, its place
             // inside the old wedge of the directory. Because the final layout is the base value,
@@ -363,20 +363,20 @@ namespace DiskAnalyzer
 
                     // Nothing matched. First try to collapse an old piece that is gone. If there
                     // is none, treat the new piece as an addition.
-                    var (item2, data2) = FindLargestExisting(_childrenData, i, toItems, j);
-                    if (item2 is null)
+                    var (piece, fromData) = FindLargestExisting(_childrenData, i, toItems, j);
+                    if (piece is null)
                     {
-                        (item2, data2) = FindLargestNew(_childrenData, i, toItems, j);
-                        _items.Add(item2);
+                        (piece, fromData) = FindLargestNew(_childrenData, i, toItems, j);
+                        _items.Add(piece);
                         j++;
                     }
                     else
                     {
-                        _addRemoveData.Add(item2);
+                        _addRemoveData.Add(piece);
                         i++;
                     }
 
-                    AttachAnimations(Storyboard, item2, data2);
+                    AttachAnimations(Storyboard, piece, fromData);
                 }
 
                 // Pieces added after this index exist only for the animation, and
@@ -611,11 +611,11 @@ namespace DiskAnalyzer
             var offset = 0.0;
             foreach (var child in children)
             {
-                // Children below 1.4 are skipped and take no space, so the next child starts where
-                // they would have been.
-                if (!(child.GetAngle(1.0) < 1.4))
+                // Children below Constants.MinDegreeToDisplay are skipped and take no space, so the
+                // next child starts where they would have been.
+                if (child.GetAngle(1.0) >= Constants.MinDegreeToDisplay)
                 {
-                    yield return new PieData(child, offset * 360.0);
+                    yield return new PieData(child, offset * Constants.MaxDegrees);
                     if (child is DirectoryViewModel d)
                     {
                         foreach (var pieData in MakePieceData(d, offset, d.Percent, 1))
@@ -640,17 +640,17 @@ namespace DiskAnalyzer
             int children = 0;
             foreach (var child in RollupViewModel.GetChildren(parent, parentPercent))
             {
-                var item1Angle = child.GetAngle(parentPercent);
-                if (!(item1Angle < 1.4))
+                var angle = child.GetAngle(parentPercent);
+                if (angle >= Constants.MinDegreeToDisplay)
                 {
                     // A rollup is dropped when no other child of parent was drawn before it.
                     if (children != 0 || child is not RollupViewModel)
                     {
-                        yield return new(child, offset, item1Angle, row);
+                        yield return new(child, offset, angle, row);
                         children++;
-                        // Only rows below 15 are laid out, so directories in row 14 are not
-                        // expanded.
-                        if (row + 1 < 15)
+                        // Only rows below Constants.MaxRows are laid out, so directories in the last
+                        // row are not expanded.
+                        if (row + 1 < Constants.MaxRows)
                         {
                             if (child is DirectoryViewModel d)
                             {
@@ -678,9 +678,9 @@ namespace DiskAnalyzer
             var originalOffset = originalParentOffset;
             foreach (var child in children)
             {
-                if (!(child.GetAngle(1.0) < 1.4))
+                if (child.GetAngle(1.0) >= Constants.MinDegreeToDisplay)
                 {
-                    yield return (new PieData(child, offset * 360.0), new PieData(child, originalOffset, child.GetAngle(originalParentPercent), originalRow));
+                    yield return (new PieData(child, offset * Constants.MaxDegrees), new PieData(child, originalOffset, child.GetAngle(originalParentPercent), originalRow));
                     if (child is DirectoryViewModel d)
                     {
                         foreach (var item in MakePieceData(d, offset, d.Percent, 1, originalOffset, originalParentPercent * d.Percent, originalRow + 1))
@@ -705,14 +705,14 @@ namespace DiskAnalyzer
             int children = 0;
             foreach (var child in RollupViewModel.GetChildren(parent, parentPercent))
             {
-                var item1Angle = child.GetAngle(parentPercent);
-                if (!(item1Angle < 1.4))
+                var angle = child.GetAngle(parentPercent);
+                if (angle >= Constants.MinDegreeToDisplay)
                 {
                     if (children != 0 || child is not RollupViewModel)
                     {
-                        yield return (new(child, offset, item1Angle, row), new(child, originalOffset, child.GetAngle(originalParentPercent), originalRow));
+                        yield return (new(child, offset, angle, row), new(child, originalOffset, child.GetAngle(originalParentPercent), originalRow));
                         children++;
-                        if (row + 1 < 15)
+                        if (row + 1 < Constants.MaxRows)
                         {
                             if (child is DirectoryViewModel d)
                             {

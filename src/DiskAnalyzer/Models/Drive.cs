@@ -84,15 +84,13 @@ namespace DiskAnalyzer.Models
 
 			TotalSize = info.TotalSize;
 
-			var size = info.TotalSize - info.TotalFreeSpace;
-			UsedSpace = size;
+			UsedSpace = info.TotalSize - info.TotalFreeSpace;
 		}
 
 		public virtual void Delete()
 		{
 			// Without a scan result nothing is freed and UsedSpace stays unchanged.
-			var size = _scanResult?.PermanentlyDelete() ?? 0;
-			UsedSpace -= size;
+			UsedSpace -= _scanResult?.PermanentlyDelete() ?? 0;
 		}
 
 		protected void OnPropertyChanged(string propertyName)

@@ -77,7 +77,7 @@ namespace DiskAnalyzer.Models
 		/// Scales this item's share by the parent's share of the full circle: 0.25 within a 0.5
 		/// parent gives 45 degrees.
 		/// </summary>
-		public double GetAngle(double parentPercent = 1) => Percent * parentPercent * 360;
+		public double GetAngle(double parentPercent = 1) => Percent * parentPercent * Constants.MaxDegrees;
 
 		public virtual string GetPath() => Parent?.GetPath() is string path ? System.IO.Path.Combine(path, File.Name) : null;
 
@@ -106,8 +106,7 @@ namespace DiskAnalyzer.Models
 			// must be caught before it to keep their own codes.
 			try
 			{
-				var path = GetPath();
-				PermanentlyDelete(path);
+				PermanentlyDelete(GetPath());
 			}
 			catch(UnauthorizedAccessException) { errorCode = FileAttributes.UnauthorizedAccessException; }
 			catch(PathTooLongException) { errorCode = FileAttributes.PathTooLongException; }
