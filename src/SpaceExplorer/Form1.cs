@@ -439,7 +439,7 @@ namespace SpaceExplorer
 					{
 						double DC = PantGame.Space.Ships[j].Modules[m].SurfDist1(PantGame.LightP[i].X,
 							PantGame.LightP[i].Y, PantGame.LightP[i].Z,0);
-							if (((DC > 0) && (PantGame.LightP[i].Intensity/DC > 0.001)) || (DC == 0))
+						if (((DC > 0) && (PantGame.LightP[i].Intensity/DC > 0.001)) || (DC == 0))
 						{
 							PantGame.Space.Ships[j].Modules[m].DtLi.GenerateDT(i);
 						}
@@ -528,8 +528,8 @@ namespace SpaceExplorer
 										PantGame.LightApp(PAC,PantGame.Space.Ships[i].Modules[j],0);
 										Color CC = new ColorOp().SumColF(FogCol.ToArgb(),PAC.Color,Inter2);
 										float SGh;
-										// Below the aura the depth is clamped to one layer
-										// thickness LayerThickness. It is then mapped to 1 at the aura's
+										// Below the aura the depth is clamped to one
+										// LayerThickness. It is then mapped to 1 at the aura's
 										// lower edge and 0 one layer (or one aura) further down,
 										// and cut at 0.
 										if (Difup < (CAu)*-1)
@@ -541,8 +541,8 @@ namespace SpaceExplorer
 
 											if (LayerThickness < CAu)
 											{
-												// Example: CAu 20000, LayerThickness 10000, Difup -25000 gives
-												// 1 + (-25000 + 20000)/10000 = 0.5.
+												// Example: CAu 20000, LayerThickness 10000, Difup
+												// -25000 gives 1 + (-25000 + 20000)/10000 = 0.5.
 												Difup = (1+(Difup+CAu)/LayerThickness);
 											}
 											else

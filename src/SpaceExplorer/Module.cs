@@ -1032,7 +1032,7 @@ namespace SpaceExplorer
                                             }
                                             else
                                             {
-                                                PList[y][o].Horizon = (float)Math.Pow((t1 - (float)i) / (t1 * 2), .65);
+                                                PList[y][o].Horizon = (float)Math.Pow((t1 - i) / (t1 * 2), .65);
 
                                             }
 

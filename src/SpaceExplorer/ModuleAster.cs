@@ -31,8 +31,8 @@ namespace SpaceExplorer {
 			if(h == 0)h = 1;
 			PList = new Point3D[this.h][];
 			for(i = 0; i < this.h; i++){
-				// r runs from -h to +h across the rows. r /= h below divides it by h, so it runs from
-				// -1 at one pole to +1 at the other.
+				// r runs from -h to +h across the rows. r /= h below divides it by h, so it runs
+				// from -1 at one pole to +1 at the other.
 				r = i - h;
 				// The number of points per square side grows toward the middle row. The poles
 				// would get 0, and an even row count leaves one row past the pole at -1, so both
